@@ -1,0 +1,10 @@
+namespace GoogleMobileAds.Api
+{
+    // Native ads.
+
+    public enum NativeAdType
+    {
+        // Indicates a custom template ad type.
+        CustomTemplate
+    }
+}
