@@ -50,6 +50,7 @@ public class Game : MonoBehaviour {
 
 		preferences.init();
 		dataSave = LoadProgress();
+		COIN.Value = dataSave.coin;
 
 		showChoose();
 		rxSubscribe();

@@ -393,9 +393,9 @@ public class GameMode : MonoBehaviour
             itm.TakeRes();
             itm.isActive.Value = true;
             itm.GetImage("icon").sprite = db.shopSprites[i];
-            itm.GetText("nameItem").text = Game.lang == Game.Language.EN ? db.names[i] : db.namesRU[i];
-            itm.GetText("profitText").text = (db.giveCoins[i] / game.db.timeForGetCoin).ToString("F2") + " " + (Game.lang == Game.Language.EN ? "coin/sec" : "монет/сек");
-            itm.GetText("buyText").text = ds.itemsData[i].buyCount + (Game.lang == Game.Language.EN ? " purchased" : " куплено");
+            itm.GetText("nameItem").text = Game.lang == Game.LanguageApp.en ? db.names[i] : db.namesRU[i];
+            itm.GetText("profitText").text = (db.giveCoins[i] / game.db.timeForGetCoin).ToString("F2") + " " + (Game.lang == Game.LanguageApp.en ? "coin/sec" : "монет/сек");
+            itm.GetText("buyText").text = ds.itemsData[i].buyCount + (Game.lang == Game.LanguageApp.en ? " purchased" : " куплено");
             itm.GetText("cost").text = cst + string.Empty;
             itm.gameObject.SetActive(true);
             // TakeUntilDisable ends the handler when the entry goes back to the pool, so

@@ -87,6 +87,16 @@ public class RxPopup : MonoBehaviour
         }
     }
 
+    public void OnOkPopupButton()
+    {
+        isPressedOkBtn.Value = true;
+        // Popups 0, 1 and 3 are paid with a rewarded ad; its result goes to getResult.
+        if (typePopup == 0 || typePopup == 1 || typePopup == 3)
+        {
+            Advertisement.Show("rewardedVideo", new ShowOptions { resultCallback = r => getResult.OnNext(r) });
+        }
+    }
+
     public void OnClosePopupButton()
     {
         VSound.Play("popupClose", false, true, true);

@@ -87,11 +87,11 @@ public class VLog : MonoBehaviour
 			output = "<color=#FFFF88>" + output + "</color>";
 
 		stack = stackTrace;
-		// New lines are appended at the end; past 5000 characters the text is cut to its first
-		// 4000, so the newest lines are the ones dropped.
+		// New lines are appended at the end; past 5000 characters the text is cut to its last
+		// 4000, so the oldest lines are the ones dropped.
 		myLog = myLog + "\n" + output;
 		if (myLog.Length > 5000)
-			myLog = myLog.Substring(0, 4000);
+			myLog = myLog.Substring(myLog.Length - 4000);
 
 		text.text = myLog;
 	}

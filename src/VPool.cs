@@ -93,14 +93,15 @@ public class VPool : MonoBehaviour
 	/// <param name="isDestroy">Уничтожать или нет объект</param>
 	public static void RemoveItem(VItem itm, bool isDestroy = true)
 	{
-		// Items whose nameItem matches no pool are left alive; otherwise the whole GameObject is
-		// destroyed regardless of isDestroy.
+		// Items whose nameItem matches no pool are left alive; otherwise the item leaves its pool
+		// and its GameObject is destroyed when isDestroy is set.
 		Pool pool = poolList.FirstOrDefault(x => x.name == itm.nameItem);
 		if (pool == null)
 			return;
 
 		pool.items.Remove(itm);
-		Destroy(itm.gameObject);
+		if (isDestroy)
+			Destroy(itm.gameObject);
 	}
 
 	/// <summary>

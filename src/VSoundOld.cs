@@ -191,7 +191,7 @@ public class VSoundOld : MonoBehaviour
 	}
 
 	public static void DestroyAllSounds() {
-		VSound[] v = GameObject.FindObjectsOfType<VSound> ();
+		VSoundOld[] v = GameObject.FindObjectsOfType<VSoundOld> ();
 		for (int i = 0; i < v.Length; i++) {
 			if (v [i].name != TAP_CLIP_NAME && v [i].name != "music") {
 				Destroy (v [i].gameObject);
