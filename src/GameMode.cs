@@ -370,9 +370,11 @@ public class GameMode : MonoBehaviour
     }
     public void ShowShop()
     {
-        for (int i = 0; i < itemShopTrans.GetComponentsInChildren<VItem>().Length; i++)
+        // Collected once, as each entry leaves the list of active children when it is hidden.
+        var shopItems = itemShopTrans.GetComponentsInChildren<VItem>();
+        for (int i = 0; i < shopItems.Length; i++)
         {
-            itemShopTrans.GetComponentsInChildren<VItem>()[i].gameObject.SetActive(false);
+            shopItems[i].gameObject.SetActive(false);
         }
         // Saving first keeps the stored counts and maxLevel current before the shop reads them.
         if (itemsDict.Count > 0)

@@ -13,7 +13,8 @@ namespace UnityEngine
         readonly string label;
 
         public AndroidJavaObject(string className, params object[] args) : this(className, true) => Log("new " + className, args);
-        AndroidJavaObject(string label, bool quiet) { this.label = label; }
+        /// <summary>A Java class, or an object that a call returned: nothing is created on Android.</summary>
+        protected AndroidJavaObject(string label, bool quiet) { this.label = label; }
 
         static string Text(object a) => a is AndroidJavaObject o ? o.label : a is Array b ? a.GetType().GetElementType().Name + "[" + b.Length + "]" : a?.ToString() ?? "null";
         static void Log(string call, object[] args) => Debug.Log("Android: " + call + "(" + string.Join(", ", args.Select(Text)) + ")");
@@ -33,7 +34,7 @@ namespace UnityEngine
 
     public class AndroidJavaClass : AndroidJavaObject
     {
-        public AndroidJavaClass(string className) : base(className) { }
+        public AndroidJavaClass(string className) : base(className, true) { }
     }
 }
 
