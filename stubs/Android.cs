@@ -29,7 +29,7 @@ namespace UnityEngine
         public T Call<T>(string methodName, params object[] args) { Log(label + "." + methodName, args); return Result<T>(methodName + "()"); }
         public T CallStatic<T>(string methodName, params object[] args) { Log(label + "." + methodName, args); return Result<T>(methodName + "()"); }
         public T GetStatic<T>(string fieldName) => typeof(T) == typeof(string) ? (T)(object)(label + "." + fieldName) : Result<T>(fieldName);
-        public void Dispose() { }
+        public void Dispose() => Debug.Log("Android: release " + label);
     }
 
     public class AndroidJavaClass : AndroidJavaObject

@@ -40,6 +40,7 @@ public class MenuTests : GameTest
 		Start();
 		Do("click btnPlay", "wait 0.5");
 		Assert.Equal(new[] { false, true, false }, Screens());
+		Assert.Equal(Vector3.zero, game.screenCanvasGroup[1].transform.localPosition);
 		game.COIN.Value = 30;
 		Do("click btnBack2", "wait 0.5");
 		Assert.Equal(new[] { true, false, false }, Screens());

@@ -36,7 +36,7 @@ namespace UnityEngine
             foreach (var l in later.Where(l => l.frame < Time.frameCount).ToList())
             {
                 later.Remove(l);
-                l.action();
+                try { l.action(); } catch (Exception e) { Debug.LogException(e); }
             }
             RunCoroutines(false, false);
             foreach (var c in Live().Where(c => c.started).ToList())
@@ -180,11 +180,6 @@ namespace UnityEngine
             coroutines.Add(co);
             Resume(co);
             return co;
-        }
-
-        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var co in coroutines.Where(c => c.owner == owner && (routine == null || c.routine == routine))) co.done = true;
         }
 
         static void RunCoroutines(bool endOfFrame, bool fixedUpdate)
