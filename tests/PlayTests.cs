@@ -106,14 +106,21 @@ public class PlayTests : GameTest
 		Assert.Equal("7", VPool.poolList.First(p => p.name == "coinInfo").items[0].GetText("coinText").text);
 	}
 
-	[Fact]
-	public void ShopSellsLevelsBelowTheTopWithGrowingCosts()
+	/// <summary>The play screen of type 0 with maxLevel 3 (two shop entries) and 100 coins, shop open.</summary>
+	GameMode OpenShopWithHundredCoins()
 	{
 		Start();
 		Data(0).maxLevel = 3;
 		var mode = Play(0);
 		mode.currentCoin.Value = 100;
 		Do("click BtnShop", "wait 0.5");
+		return mode;
+	}
+
+	[Fact]
+	public void ShopSellsLevelsBelowTheTopWithGrowingCosts()
+	{
+		var mode = OpenShopWithHundredCoins();
 		Assert.True(mode.shopPad.isOpen.Value);
 		Assert.Equal(2, Engine.ActiveObjects().Count(o => o.name == "itemShop(Clone)"));
 		Assert.Equal(new[] { "Seed", "1.40 coin/sec", "0 purchased", "50" }, new[] { "nameItem", "profitText", "buyText", "cost" }.Select(TextOf));
@@ -121,19 +128,16 @@ public class PlayTests : GameTest
 		Assert.Equal(50, mode.currentCoin.Value);
 		Assert.Single(Creatures(1));
 		Assert.Equal(1, Saved().typeData[0].itemsData[0].buyCount);
-		// 50 x 1.15 for one earlier purchase
 		Assert.Equal(2, Engine.ActiveObjects().Count(o => o.name == "itemShop(Clone)"));
+		// 50 x 1.15 for one earlier purchase
 		Assert.Equal("57", TextOf("cost"));
 	}
 
 	[Fact]
 	public void ShopTooPoorOffersAnAdForCoins()
 	{
-		Start();
-		Data(0).maxLevel = 3;
-		var mode = Play(0);
-		mode.currentCoin.Value = 100;
-		Do("click BtnShop", "wait 0.5", "click CoinPad#2", "wait 0.1");
+		var mode = OpenShopWithHundredCoins();
+		Do("click CoinPad#2", "wait 0.1");
 		Assert.StartsWith("Not enough <b>50</b> coins.", game.rxPopup.messageText.text);
 		Do("click btnOk", "wait 0.1");
 		// 100 x 1.3, never below coinForAds
