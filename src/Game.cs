@@ -86,8 +86,9 @@ public class Game : MonoBehaviour {
 				.Subscribe(__ => { for(int i=0; i<dataSave.itemLockList.Count; i++){dataSave.itemLockList[i] = false;} })
 				.AddTo(cd);
 			})
-			.AddTo(cd);
-			btn.OnPointerUpAsObservable().Subscribe(_ => { cd.Clear(); }).AddTo(cd);
+			.AddTo(this);
+			// The release cancels only the pending timer.
+			btn.OnPointerUpAsObservable().Subscribe(_ => { cd.Clear(); }).AddTo(this);
 		}
 
 		for (int i = 0; i < btnChooseList.Count; i++) {

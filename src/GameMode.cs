@@ -120,9 +120,11 @@ public class GameMode : MonoBehaviour
 
     void SetStart()
     {
-        for (int i = 0; i < backgroundRect.GetComponentsInChildren<VItem>().Length; i++)
+        // Collected once, as each item leaves the list of active children when it is hidden.
+        var fieldItems = backgroundRect.GetComponentsInChildren<VItem>();
+        for (int i = 0; i < fieldItems.Length; i++)
         {
-            backgroundRect.GetComponentsInChildren<VItem>()[i].gameObject.SetActive(false);
+            fieldItems[i].gameObject.SetActive(false);
         }
         itemsCounter.Clear();
         for (int i = 0; i < game.db.zones.Count; i++)

@@ -119,6 +119,8 @@ public class MenuTests : GameTest
 	public void HoldingTheCheatButtonFiveSecondsUnlocksEveryItemInMemoryOnly()
 	{
 		Start();
+		Do("press cheatBtn 0 0", "wait 1", "release cheatBtn 0 0", "wait 5");
+		Assert.True(game.dataSave.itemLockList[1]);
 		Do("press cheatBtn 0 0", "wait 4.9");
 		Assert.True(game.dataSave.itemLockList[1]);
 		Do("wait 0.2");

@@ -184,7 +184,7 @@ public class PlayTests : GameTest
 	public void TwoTopLevelCreaturesEndTheGameAndResetTheItem()
 	{
 		Start();
-		Data(0).itemsData[5].count = 2;
+		Data(0).itemsData[5].count = 3;
 		Data(0).maxLevel = 5;
 		Data(0).itemsData[0].buyCount = 3;
 		Play(0);
@@ -196,6 +196,8 @@ public class PlayTests : GameTest
 		Assert.Equal(new[] { true, false, false }, Screens());
 		var saved = Saved().typeData[0];
 		Assert.Equal(new[] { 1, 0, 0, 0 }, new[] { saved.maxLevel, saved.coin, saved.itemsData[0].buyCount, saved.itemsData[5].count });
+		Play(0);
+		Assert.Empty(Creatures(5));
 	}
 
 	[Fact]

@@ -85,15 +85,19 @@ namespace UnityEngine
             return objects.Where(o => o.transform.parent == null).ToList().SelectMany(Walk);
         }
 
-        /// <summary>The scene as text: each active object indented by depth, with its screen
+        /// <summary>The scene as text: each drawn active object indented by depth, with its screen
         /// position and its Text's text.</summary>
         public static string Render()
         {
             var sb = new System.Text.StringBuilder();
             foreach (var go in ActiveObjects())
             {
-                int depth = 0;
-                for (var t = go.transform.parent; t != null; t = t.parent) depth++;
+                int depth = -1;
+                bool hidden = false;
+                for (var t = go.transform; t != null; t = t.parent, depth++)
+                    hidden |= t.GetComponents<CanvasGroup>().Any(g => g.enabled && g.alpha <= 0);
+                // As in Unity, nothing under a CanvasGroup with alpha 0 is drawn.
+                if (hidden) continue;
                 var p = Camera.main ? Camera.main.WorldToScreenPoint(go.transform.position) : go.transform.position;
                 sb.Append(new string(' ', depth * 2)).Append(go.name).Append($" ({p.x:0}, {p.y:0})");
                 var text = go.GetComponent<UI.Text>()?.text;
