@@ -92,12 +92,10 @@ namespace UnityEngine
             var sb = new System.Text.StringBuilder();
             foreach (var go in ActiveObjects())
             {
-                int depth = -1;
-                bool hidden = false;
-                for (var t = go.transform; t != null; t = t.parent, depth++)
-                    hidden |= t.GetComponents<CanvasGroup>().Any(g => g.enabled && g.alpha <= 0);
                 // As in Unity, nothing under a CanvasGroup with alpha 0 is drawn.
-                if (hidden) continue;
+                if (CanvasGroup.Above(go.transform, g => g.alpha <= 0)) continue;
+                int depth = 0;
+                for (var t = go.transform.parent; t != null; t = t.parent) depth++;
                 var p = Camera.main ? Camera.main.WorldToScreenPoint(go.transform.position) : go.transform.position;
                 sb.Append(new string(' ', depth * 2)).Append(go.name).Append($" ({p.x:0}, {p.y:0})");
                 var text = go.GetComponent<UI.Text>()?.text;

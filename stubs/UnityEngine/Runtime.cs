@@ -208,6 +208,14 @@ namespace UnityEngine
     {
         public float alpha = 1;
         public bool interactable = true;
+
+        /// <summary>True when an enabled CanvasGroup on t or above it passes the test.</summary>
+        internal static bool Above(Transform t, Func<CanvasGroup, bool> test)
+        {
+            for (; t != null; t = t.parent)
+                if (t.GetComponents<CanvasGroup>().Any(g => g.enabled && test(g))) return true;
+            return false;
+        }
     }
 
     public interface ICanvasRaycastFilter

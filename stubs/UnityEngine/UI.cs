@@ -157,12 +157,7 @@ namespace UnityEngine.UI
         public bool interactable = true;
         public Image image => GetComponent<Image>();
         /// <summary>Interactable unless a CanvasGroup above it says otherwise.</summary>
-        public bool IsInteractable()
-        {
-            for (var t = transform; t != null; t = t.parent)
-                if (t.GetComponents<CanvasGroup>().Any(g => g.enabled && !g.interactable)) return false;
-            return interactable;
-        }
+        public bool IsInteractable() => !CanvasGroup.Above(transform, g => !g.interactable) && interactable;
     }
 
     public class Button : Selectable, IPointerClickHandler
