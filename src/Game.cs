@@ -50,6 +50,11 @@ public class Game : MonoBehaviour {
 
 		preferences.init();
 		dataSave = LoadProgress();
+		// A save with no lock list is discarded and rebuilt from db defaults.
+		if(dataSave == null || dataSave.itemLockList.Count == 0 ){
+			PlayerPrefs.DeleteKey("data");
+			dataSave = LoadProgress();	
+		}
 		COIN.Value = dataSave.coin;
 
 		showChoose();
@@ -60,14 +65,6 @@ public class Game : MonoBehaviour {
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
 		VSound.Play("music2", true, true, false);
-	}
-
-	void Start(){
-		// A save with no lock list is discarded and rebuilt from db defaults.
-		if(dataSave == null || dataSave.itemLockList.Count == 0 ){
-			PlayerPrefs.DeleteKey("data");
-			dataSave = LoadProgress();	
-		}
 	}
 
 	void loadOpenItem(){
@@ -131,8 +128,8 @@ public class Game : MonoBehaviour {
 			if(db.itemCostList[num] == -1){
 				//Реклама
 				rxPopup.init (3);
-				rxPopup.getResult.Take (1)
-					.Select (r => r == ShowResult.Finished)
+				rxPopup.getResult.Where (r => r == ShowResult.Finished)
+					.Take (1)
 					.Subscribe (_ => {
 						rxPopup.gameObject.SetActive (false);
 
@@ -162,8 +159,8 @@ public class Game : MonoBehaviour {
 			}else{
 				//Awards
 				rxPopup.init (1, db.itemCostList[num]);
-				rxPopup.getResult.Take (1)
-					.Select (r => r == ShowResult.Finished)
+				rxPopup.getResult.Where (r => r == ShowResult.Finished)
+					.Take (1)
 					.Subscribe (_ => {
 						COIN.Value += db.coinForAds;
 
@@ -313,7 +310,7 @@ public class Game : MonoBehaviour {
 		adsDisposible.Clear();
 
 		rxPopup.init(0);
-		rxPopup.getResult.Take (1).Select (r => r == ShowResult.Finished)
+		rxPopup.getResult.Where (r => r == ShowResult.Finished).Take (1)
 			.Subscribe(_ => {
 				// The reward is currentCoin * coinKAds, truncated, but never less than coinForAds.
 				// With 200 coins and k 0.5 it is 100. With 40 coins it is 20, raised to

@@ -69,10 +69,9 @@ public class GameMode : MonoBehaviour
                 // and anything below 7 gives 0, which SpawnCoin still adds and still animates with
                 // one coin.
                 SpawnCoin(itemsDict[x].transform.localPosition, itemsDict[x].giveCoinCount / 7);
-                // A new release subscription is added on every press and kept in dis until it is
-                // cleared, so each earlier pressed item is checked again on each release; the
-                // ContainsKey check skips items already merged or opened.
-                ScreenControl.isDown.Where(b => !b).Subscribe(_ =>
+                // Each press waits for its own release; the ContainsKey check skips an item merged
+                // or opened in the meantime.
+                ScreenControl.isDown.Where(b => !b).Take(1).Subscribe(_ =>
                 {
                     if (itemsDict.ContainsKey(x))
                     {
@@ -191,7 +190,7 @@ public class GameMode : MonoBehaviour
             // already inside it.
             if (!CheckPosZone(a.transform.position, game.db.setupItems[game.choose].numverZone[a.level.Value]))
             {
-                a.transform.DOLocalMove(a.transform.InverseTransformVector(GetPosZone(game.db.setupItems[game.choose].numverZone[a.level.Value])), 1f);
+                a.transform.DOLocalMove(a.transform.parent.InverseTransformPoint(GetPosZone(game.db.setupItems[game.choose].numverZone[a.level.Value])), 1f);
 
             }
             TakeCountItemInZone();
@@ -422,7 +421,7 @@ public class GameMode : MonoBehaviour
                     // ad result pays only once.
                     game.adsDisposible.Clear();
                     game.rxPopup.init(1, cst - currentCoin.Value);
-                    game.rxPopup.getResult.Take(1).Where(r => r == ShowResult.Finished).Subscribe(__ =>
+                    game.rxPopup.getResult.Where(r => r == ShowResult.Finished).Take(1).Subscribe(__ =>
                     {
                         // The ad reward is the current coins times coinKAds, but never below
                         // coinForAds.

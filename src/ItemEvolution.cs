@@ -208,7 +208,7 @@ public class ItemEvolution : MonoBehaviour
         Observable.Timer(TimeSpan.FromSeconds(timeCoin * 4))
              .Subscribe(_ => {
                  isIdle.Value = true;
-             });
+             }).AddTo(dis);
     }
 
 
@@ -222,6 +222,7 @@ public class ItemEvolution : MonoBehaviour
     }
     void StopIdle()
     {
+        disIdle.Clear();
         if (seqIdly != null)
         {
             seqIdly.Kill();

@@ -75,7 +75,7 @@ public class IxbeVel : MonoBehaviour
 	{
 		for (int i = 0; i < list.Count; i++)
 		{
-			int rnd = Random.Range(0, list.Count);
+			int rnd = Random.Range(i, list.Count);
 			object temp = list[i];
 			list[i] = list[rnd];
 			list[rnd] = temp;
@@ -97,7 +97,7 @@ public class IxbeVel : MonoBehaviour
 
 			//x:xx:xxx
 			case 2:
-				return $"{Mathf.Floor(time / 60):00}:{(int)time % 60:00}:{(time % 1 * 100):00}";
+				return $"{Mathf.Floor(time / 60):00}:{(int)time % 60:00}:{(int)(time % 1 * 100):00}";
 
 			default:
 				return time.ToString();

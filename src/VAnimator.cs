@@ -64,7 +64,7 @@ public class VAnimator : MonoBehaviour
                         Observable.Timer(TimeSpan.FromSeconds(0.2f)).Subscribe(__ =>
                         {
                             gameObject.SetActive(false);
-                        });
+                        }).AddTo(dis);
                         
                         return;
                     }

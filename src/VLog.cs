@@ -47,7 +47,7 @@ public class VLog : MonoBehaviour
 				canvasGroup.alpha = 1;
 				canvasGroup.interactable = true;
 			}
-		});
+		}).AddTo(dis);
 
 		//Меняем размер текста в зависимости от слайдера
 		slider.OnValueChangedAsObservable()

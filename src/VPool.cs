@@ -32,13 +32,13 @@ public class VPool : MonoBehaviour
 	{
 		poolList = new List<Pool>(poolSetupList);
 		// Items that call DestroyItem are removed from their pool via this event.
-		VItem.destroyEvent.Subscribe(x => RemoveItem(x));
+		VItem.destroyEvent.Subscribe(x => RemoveItem(x)).AddTo(this);
 
 		// The clear check runs every 10 seconds, so an item is removed between timeAutoClearPool
 		// and timeAutoClearPool plus 10 s after its last use.
 		if (timeAutoClearPool > 0)
 			Observable.Interval(TimeSpan.FromSeconds(10))
-				.Subscribe(_ => ClearNotUseItemPool());
+				.Subscribe(_ => ClearNotUseItemPool()).AddTo(this);
 	}
 
 	//Добавление нового объекта в пул

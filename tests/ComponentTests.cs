@@ -292,6 +292,7 @@ public class ComponentTests : GameTest
 		share.OnShareTextWithAudio("listen", "/sound.mp3");
 		Run(Step);
 		Assert.Contains("Android: android.content.Intent.putExtra(android.content.Intent.EXTRA_TEXT, hello)", logs);
+		Assert.Contains("Android: android.content.Intent.setType(text/plain)", logs);
 		Assert.Contains("Android: android.content.Intent.setType(audio/*)", logs);
 		Assert.Contains("Android: new java.io.File(/sound.mp3)", logs);
 		Assert.Equal(2, logs.Count(l => l == "Android: com.unity3d.player.UnityPlayer.currentActivity.startActivity(android.content.Intent)"));

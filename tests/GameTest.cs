@@ -98,6 +98,8 @@ public abstract class GameTest : IDisposable
 		return game.gameMode;
 	}
 
+	/// <summary>The open popup's rewarded ad comes back skipped.</summary>
+	protected void SkipAd() => game.rxPopup.getResult.OnNext(UnityEngine.Advertisements.ShowResult.Skipped);
 	protected DataSave.TypeData Data(int type) => game.dataSave.typeData[type];
 	protected static DataSave Saved() => (DataSave)PlayerPrefsSerializer.Load("data");
 	protected static GameObject Obj(string name) => Engine.ActiveObjects().FirstOrDefault(o => o.name == name);

@@ -32,6 +32,9 @@ public class MenuTests : GameTest
 		Start();
 		Assert.Equal(new[] { false, true, true }, game.dataSave.itemLockList);
 		Assert.Equal(3, Saved().itemLockList.Count);
+		Assert.True(Mark(1, "icon"));
+		Do("click btnPlay", "wait 0.5", "click choose0", "wait 0.5");
+		Assert.Equal(new[] { false, false, true }, Screens());
 	}
 
 	[Fact]
@@ -98,6 +101,8 @@ public class MenuTests : GameTest
 		Start();
 		Do("click btnPlay", "wait 0.5", "click choose1", "wait 0.1");
 		Assert.StartsWith("Not enough <b>100</b> coins.", game.rxPopup.messageText.text);
+		SkipAd();
+		Assert.Equal(0, game.COIN.Value);
 		Do("click btnOk", "wait 0.1");
 		Assert.Contains("Ad plays: rewardedVideo", logs);
 		Assert.Equal(50, game.COIN.Value);
@@ -106,6 +111,8 @@ public class MenuTests : GameTest
 
 		Do("click choose2", "wait 0.1");
 		Assert.Equal("Open new element for viewing ads?", game.rxPopup.messageText.text);
+		SkipAd();
+		Assert.True(game.dataSave.itemLockList[2]);
 		Do("click btnOk", "wait 0.1");
 		Assert.False(Saved().itemLockList[2]);
 		Assert.False(Mark(2, "lock"));

@@ -81,16 +81,41 @@ public class PlayTests : GameTest
 	public void TwoCreaturesOfOneLevelMergeOneLevelUpAndANewTopShowsThePopup()
 	{
 		Start();
-		Data(0).itemsData[1].count = 2;
+		Data(0).itemsData[2].count = 2;
 		var mode = Play(0);
-		var both = Creatures(1);
+		var both = Creatures(2);
 		Touch("press", both[0]);
 		Touch("release", both[1]);
-		Run(0.6f);
-		Assert.Empty(Creatures(1));
-		Assert.Single(Creatures(2));
-		Assert.Equal(2, Data(0).maxLevel);
+		// Level 3 lives in zone 1, on the level that slides in while the merge plays.
+		Run(0.2f);
+		Do("click btnLevel1");
+		Run(0.4f);
+		Assert.Empty(Creatures(2));
+		var merged = Assert.Single(Creatures(3));
+		Assert.Equal(3, Data(0).maxLevel);
 		Assert.True(mode.popupNewItemObj.activeSelf);
+		Run(1.1f);
+		Assert.True(mode.CheckPosZone(merged.transform.position, 1));
+	}
+
+	[Fact]
+	public void ACoinSquashPausesTheIdleLoopAndRestartsJustOne()
+	{
+		Start();
+		Data(0).itemsData[1].count = 1;
+		VPool.poolList.First(p => p.name == "fruit").prefab.GetComponent<ItemEvolution>().animationTime = 1;
+		var mode = Play(0);
+		var creature = Creatures(1).Single();
+		mode.eventGetCoin.OnNext(true);
+		// Idle is back at 0.8 s with one loop, which stretches the creature from about 2 s to 2.8 s;
+		// the loop from before the coin, left running, would squash it again meanwhile.
+		Run(2.1f);
+		for (int i = 0; i < 15; i++)
+		{
+			float before = creature.transform.localScale.y;
+			Run(Step);
+			Assert.True(creature.transform.localScale.y >= before);
+		}
 	}
 
 	[Fact]
@@ -139,6 +164,8 @@ public class PlayTests : GameTest
 		var mode = OpenShopWithHundredCoins();
 		Do("click CoinPad#2", "wait 0.1");
 		Assert.StartsWith("Not enough <b>50</b> coins.", game.rxPopup.messageText.text);
+		SkipAd();
+		Assert.Equal(100, mode.currentCoin.Value);
 		Do("click btnOk", "wait 0.1");
 		// 100 x 1.3, never below coinForAds
 		Assert.Equal(230, mode.currentCoin.Value);
@@ -153,6 +180,8 @@ public class PlayTests : GameTest
 		mode.currentCoin.Value = 10;
 		Do("click btnShowAds", "wait 0.1");
 		Assert.Equal("View ads and get <b>50</b> coins?", game.rxPopup.messageText.text);
+		SkipAd();
+		Assert.Equal(10, mode.currentCoin.Value);
 		Do("click btnOk", "wait 0.1");
 		Assert.Equal(60, mode.currentCoin.Value);
 		mode.currentCoin.Value = 200;

@@ -150,8 +150,9 @@ namespace UnityEngine
         public Vector3 position
         {
             get => parent == null ? localPosition : parent.position + Vector3.Scale(parent.lossyScale, localPosition);
-            set => localPosition = parent == null ? value : parent.InverseTransformVector(value - parent.position);
+            set => localPosition = parent == null ? value : parent.InverseTransformPoint(value);
         }
+        public Vector3 InverseTransformPoint(Vector3 p) => InverseTransformVector(p - position);
         public Vector3 InverseTransformVector(Vector3 v)
         {
             var s = lossyScale;
