@@ -150,7 +150,7 @@ namespace UnityEngine
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
         {
             var world = (cam ?? Camera.main).ScreenToWorldPoint(screenPoint);
-            localPoint = rect.InverseTransformVector(world - rect.position);
+            localPoint = rect.InverseTransformPoint(world);
             return true;
         }
     }
