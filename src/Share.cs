@@ -18,7 +18,8 @@ using UnityEngine.Advertisements;
 public class Share : MonoBehaviour
 {
     /// <summary>
-    /// Holds the last panel capture. Full-screen captures do not update it.
+    /// Holds the last panel capture until the next one replaces it. Full-screen captures do not
+    /// update it and are destroyed once used.
     /// </summary>
     public Texture2D tex2D;
     private static AndroidJavaObject _activity;
@@ -43,6 +44,7 @@ public class Share : MonoBehaviour
         yield return new WaitForEndOfFrame();
         // Convert texture to bytes
         var bytes = texture.EncodeToPNG();
+        if (texture != tex2D) Destroy(texture);
 
         // Save file to the persistent data directory
         var path = Application.persistentDataPath + "/" + filename + ".png";
@@ -81,6 +83,7 @@ public class Share : MonoBehaviour
         yield return new WaitForEndOfFrame();
         // filename becomes the gallery title and path becomes the description.
         SaveImageToGallery(texture, filename, path);
+        if (texture != tex2D) Destroy(texture);
 
         // The toast shows whether or not insertImage succeeded.
         GetComponent<AndroidExtras>().showToast(LanguageController.GetString("saved"));
@@ -190,7 +193,7 @@ public class Share : MonoBehaviour
                        Screen.height - Screen.height / 2 +
                        Mathf.FloorToInt(rt.localPosition.y * yK) - hight / 2, width, hight), 0, 0))
                       .Do(t => t.Apply())
-                      .Do(t => tex2D = t)
+                      .Do(t => { if (tex2D) Destroy(tex2D); tex2D = t; })
                       .Subscribe(t => StartCoroutine(SaveAndShare(text, t, filename)));
         }
         else
@@ -220,7 +223,7 @@ public class Share : MonoBehaviour
                        Screen.height - Screen.height / 2 +
                        Mathf.FloorToInt(rt.localPosition.y * yK) - hight / 2, width, hight), 0, 0))
                       .Do(t => t.Apply())
-                      .Do(t => tex2D = t)
+                      .Do(t => { if (tex2D) Destroy(tex2D); tex2D = t; })
                       .Subscribe(t => StartCoroutine(Save(path, t, filename)));
         }
         else

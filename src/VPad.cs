@@ -29,6 +29,7 @@ public class VPad : MonoBehaviour
 	private DG.Tweening.Tweener showTween;
 	private DG.Tweening.Tweener hideTween;
 	public float timeAnima = 0.3f; //время исполнения анимации
+	private SerialDisposable showSubscription = new SerialDisposable();
 
 	/// <summary>
 	/// Must be called by the owner; it subscribes isShow to the panel's active state until this
@@ -53,8 +54,9 @@ public class VPad : MonoBehaviour
 	/// <param name="type">Тип открытия PopUp (-1 - значению показа по дефолту, 0 - моментально, 1 - анимация)</param>
 	public void BtnShow(int type)
 	{
-		// Each call adds another subscription that lives until this component is disabled.
-		isShow.TakeUntilDisable(this)
+		// Each call replaces the previous call's subscription, which lives until this component is
+		// disabled.
+		showSubscription.Disposable = isShow.TakeUntilDisable(this)
 			.Subscribe(padRect.gameObject.SetActive);
 
 		VSound.Play("popupOpen");
