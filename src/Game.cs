@@ -214,14 +214,14 @@ public class Game : MonoBehaviour {
 				});
 			break;
 		case 2:
-			// b is true when the shown screen comes later in screenCanvasGroup than the hidden
+			// isForward is true when the shown screen comes later in screenCanvasGroup than the hidden
 			// one. Going from 0 to 1, the new screen starts one canvas width to the right and the
 			// old one slides one width to the left.
-			var b = screenCanvasGroup.FindIndex(x => x == show) > screenCanvasGroup.FindIndex(x => x == hide);
-			show.transform.localPosition = new Vector3(mainCanvasRect.rect.width * (b ? 1 : -1) , 0);
+			var isForward = screenCanvasGroup.FindIndex(x => x == show) > screenCanvasGroup.FindIndex(x => x == hide);
+			show.transform.localPosition = new Vector3(mainCanvasRect.rect.width * (isForward ? 1 : -1) , 0);
 			show.gameObject.SetActive (true);
 			show.transform.DOLocalMoveX (0, 0.3f);
-			hide.transform.DOLocalMoveX (-mainCanvasRect.rect.width * (b ? 1 : -1), 0.3f);
+			hide.transform.DOLocalMoveX (-mainCanvasRect.rect.width * (isForward ? 1 : -1), 0.3f);
 
 			Observable.Timer (System.TimeSpan.FromSeconds (0.3f))
 				.Subscribe (_ => {
@@ -238,16 +238,16 @@ public class Game : MonoBehaviour {
 
 	public void showChoose(){
 		for (int i = 0; i < btnChooseList.Count; i++) {
-			var flag = dataSave.itemLockList[i];
+			var isLocked = dataSave.itemLockList[i];
 			// Coin-priced items show icon and cost, and non-positive cost items show the lock.
 			// Both stay hidden once unlocked.
-			var flag2 = db.itemCostList[i] > 0;
+			var isCoinPriced = db.itemCostList[i] > 0;
 			if(IxbeVel.findChildObj(btnChooseList[i].transform, "icon"))
-				IxbeVel.findChildObj(btnChooseList[i].transform, "icon").SetActive(flag && flag2);
+				IxbeVel.findChildObj(btnChooseList[i].transform, "icon").SetActive(isLocked && isCoinPriced);
 			if(IxbeVel.findChildObj(btnChooseList[i].transform, "cost"))
-				IxbeVel.findChildObj(btnChooseList[i].transform, "cost").SetActive(flag && flag2);
+				IxbeVel.findChildObj(btnChooseList[i].transform, "cost").SetActive(isLocked && isCoinPriced);
 			if(IxbeVel.findChildObj(btnChooseList[i].transform, "lock"))
-				IxbeVel.findChildObj(btnChooseList[i].transform, "lock").SetActive(flag && !flag2);
+				IxbeVel.findChildObj(btnChooseList[i].transform, "lock").SetActive(isLocked && !isCoinPriced);
 			if (IxbeVel.findChildObj (btnChooseList [i].transform, "cost"))
 				IxbeVel.findChildObj (btnChooseList [i].transform, "cost").GetComponent<Text> ().text = db.itemCostList [i].ToString ();
 		}
