@@ -237,13 +237,13 @@ public class GameMode : MonoBehaviour
     {
         // Coin sprites number a tenth of the amount, clamped to 1..10: 35 gives 3 coins and 250
         // gives 10.
-        int countCount = Mathf.Clamp(count / 10, 1, 10);
+        int spriteCount = Mathf.Clamp(count / 10, 1, 10);
         // Coins are credited before the visibility check, so a payout on an unseen level still
         // counts but shows nothing.
         currentCoin.Value += count;
         if (!CheckSeeZone(pos)) return;
         VSound.Play("coin");
-        Observable.Interval(TimeSpan.FromSeconds(UnityEngine.Random.Range(.02f, .07f))).StartWith(0).Take(countCount).Subscribe(_ =>
+        Observable.Interval(TimeSpan.FromSeconds(UnityEngine.Random.Range(.02f, .07f))).StartWith(0).Take(spriteCount).Subscribe(_ =>
         {
             var m = VPool.GetItem("coin", true);
             m.transform.localPosition = pos + Vector3.up * 65f;

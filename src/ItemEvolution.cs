@@ -27,7 +27,7 @@ public class ItemEvolution : MonoBehaviour
     CompositeDisposable disMove;
     CompositeDisposable disIdle;
 
-    Sequence seqIdly;
+    Sequence seqIdle;
     Sequence seqMove;
 
     private void OnEnable()
@@ -119,13 +119,13 @@ public class ItemEvolution : MonoBehaviour
             Observable.Interval(TimeSpan.FromSeconds(timeAn * 2))
                   .StartWith(0)
                   .TakeWhile(_ => isIdle.Value).Subscribe(_ => {
-                      seqIdly = DOTween.Sequence();
+                      seqIdle = DOTween.Sequence();
 
                       // The sequence is created every tick but only filled when this creature's
                       // zone is the one on screen.
                       if (numZonePosition == gameMode.currentLevel.Value)
                       {
-                          seqIdly
+                          seqIdle
                                   .Append(transform.DOScaleY(minScale, timeAn).SetEase(Ease.InOutSine))
                                   .Join(transform.DOScaleX(maxScale, timeAn).SetEase(Ease.InOutSine))
                                   .Append(transform.DOScaleY(maxScale, timeAn).SetEase(Ease.InOutSine))
@@ -148,10 +148,10 @@ public class ItemEvolution : MonoBehaviour
                 float randJump = UnityEngine.Random.Range(1.0f, 1.5f);
 
 
-                seqIdly = DOTween.Sequence();
+                seqIdle = DOTween.Sequence();
                 if (numZonePosition == gameMode.currentLevel.Value)
                 {
-                    seqIdly
+                    seqIdle
                             .Append(transform.DOScaleY(minScale, animationTime).SetEase(Ease.InOutSine))
                             .Join(transform.DOScaleX(maxScale, animationTime).SetEase(Ease.InOutSine))
                             .Join(transform.DOMoveY(transform.position.y + randJump, animationTime).SetEase(Ease.OutQuad))
@@ -223,9 +223,9 @@ public class ItemEvolution : MonoBehaviour
     void StopIdle()
     {
         disIdle.Clear();
-        if (seqIdly != null)
+        if (seqIdle != null)
         {
-            seqIdly.Kill();
+            seqIdle.Kill();
         }
     }
 

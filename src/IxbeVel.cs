@@ -9,8 +9,8 @@ public class IxbeVel : MonoBehaviour
 	public static GameObject findChildObj(Transform trans, string name)
 	{
 		Transform[] childTransform = trans.GetComponentsInChildren<Transform>(true);
-		Transform theGuy = childTransform.FirstOrDefault(x => x.name == name);
-		return (theGuy) ? theGuy.gameObject : null;
+		Transform child = childTransform.FirstOrDefault(x => x.name == name);
+		return (child) ? child.gameObject : null;
 	}
 
 	//Парсинг строки

@@ -123,8 +123,8 @@ public class ScreenControl : MonoBehaviour
         for (int i = 0; i < items.Count; i++)
         {
             // Vector2 drops z, so only x and y count.
-            float y = Vector2.Distance(pos, items [i].transform.position);
-            if (y > r)
+            float distance = Vector2.Distance(pos, items [i].transform.position);
+            if (distance > r)
             {
                 continue;
             }
@@ -158,7 +158,7 @@ public class ScreenControl : MonoBehaviour
             val = i;
             // Shrinking r makes the result the closest candidate within range. On a tie, the
             // earlier item wins.
-            r = y;
+            r = distance;
         }
 
         return val < 0 ? null : items [val];

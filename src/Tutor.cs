@@ -64,15 +64,15 @@ public class Tutor : MonoBehaviour
             var arrs = GameObject.FindObjectsOfType<ItemEvolution>();
             if (arrs != null )
             {
-                var itms = arrs.Count(x => x.level.Value == 1);
+                var levelOneCount = arrs.Count(x => x.level.Value == 1);
 
-                if (itms>=2)
+                if (levelOneCount>=2)
                 {
-                    var item = arrs.Where(x => x.level.Value == 1).ToList();
-                    if (item!=null && item.Count>1)
+                    var levelOneItems = arrs.Where(x => x.level.Value == 1).ToList();
+                    if (levelOneItems!=null && levelOneItems.Count>1)
                     {
-                        transform.position = item[0].transform.position;
-                        transform.DOMove(item[1].transform.position, 0.5f).SetEase(Ease.Linear);
+                        transform.position = levelOneItems[0].transform.position;
+                        transform.DOMove(levelOneItems[1].transform.position, 0.5f).SetEase(Ease.Linear);
                     }
 
                     imageRect.gameObject.SetActive(true);

@@ -67,19 +67,19 @@ public class VPool : MonoBehaviour
 			return null;
 
 		//Есть ли свободный объект в пуле
-		VItem abilaveItemBlock = pool.items.FirstOrDefault(x => !x.isActive.Value);
-		if (abilaveItemBlock != null)
+		VItem availableItemBlock = pool.items.FirstOrDefault(x => !x.isActive.Value);
+		if (availableItemBlock != null)
 		{
-			abilaveItemBlock.transform.SetAsLastSibling();
+			availableItemBlock.transform.SetAsLastSibling();
 
 			//Включение объекта
 			if (enable)
-				abilaveItemBlock.gameObject.SetActive(true);
+				availableItemBlock.gameObject.SetActive(true);
 			//Только пометка объекта как активного
 			else
-				abilaveItemBlock.isActive.Value = true;
+				availableItemBlock.isActive.Value = true;
 
-			return abilaveItemBlock;
+			return availableItemBlock;
 		}
 
 		//Если небыло свободного, то создается новый объект
