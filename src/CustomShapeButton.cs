@@ -25,7 +25,7 @@ public class CustomShapeButton : MonoBehaviour, ICanvasRaycastFilter
  
         RectTransform rect = (RectTransform)transform;
         Vector2 localPos;
-        RectTransformUtility.ScreenPointToLocalPointInRectangle((RectTransform)transform, sp, eventCamera, out localPos);
+        RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, sp, eventCamera, out localPos);
         Vector2 p = new Vector2(localPos.x + rect.pivot.x * rect.rect.width, localPos.y + rect.pivot.y * rect.rect.height);
         Rect textureRect = _sprite.textureRect;
         Rect rectRect = rect.rect;

@@ -322,11 +322,7 @@ public class GameMode : MonoBehaviour
         }
         // Sorting by y and reversing puts the highest items first in sibling order, so lower items
         // draw on top of higher ones.
-        items.Sort((x, y) =>
-        {
-            Vector3 posX = x.transform.position;
-            return posX.y.CompareTo(y.transform.position.y);
-        });
+        items.Sort((x, y) => x.position.y.CompareTo(y.position.y));
         items.Reverse();
         for (int i = 0; i < items.Count; i++)
         {

@@ -34,7 +34,6 @@ public class PlayerPrefsSerializer {
         if(!PlayerPrefs.HasKey(prefKey)) return default(T);
         string prefValue = PlayerPrefs.GetString(prefKey);
         MemoryStream memoryStream = new MemoryStream(Convert.FromBase64String(prefValue));
-        var loadedObject = (T) bf.Deserialize(memoryStream);
-        return loadedObject;
+        return (T) bf.Deserialize(memoryStream);
     }
 }

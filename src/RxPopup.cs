@@ -31,7 +31,6 @@ public class RxPopup : MonoBehaviour
         typePopup = num;
 
         int curCoin = Mathf.Clamp((int) (Game.instance.gameMode.currentCoin.Value * Game.instance.db.coinKAds), Game.instance.db.coinForAds, int.MaxValue);
-        var actualCost = 0;
 
         if (Application.systemLanguage == SystemLanguage.Russian)
         {
@@ -42,7 +41,7 @@ public class RxPopup : MonoBehaviour
 
             if (num == 1)
             {
-                messageText.text = "Не хватает <b>" + (cost - actualCost) + "</b> монет.\nПосмотреть рекламу и получить <b>" + curCoin + "</b> монет?";
+                messageText.text = "Не хватает <b>" + cost + "</b> монет.\nПосмотреть рекламу и получить <b>" + curCoin + "</b> монет?";
             }
 
             if (num == 2)
@@ -69,7 +68,7 @@ public class RxPopup : MonoBehaviour
 
             if (num == 1)
             {
-                messageText.text = "Not enough <b>" + (cost - actualCost) + "</b> coins.\nView ads and get <b>" + curCoin + "</b> coins?";
+                messageText.text = "Not enough <b>" + cost + "</b> coins.\nView ads and get <b>" + curCoin + "</b> coins?";
             }
             if (num == 2)
             {

@@ -166,8 +166,7 @@ public class ScreenControl : MonoBehaviour
 
     Vector3 Pos(PointerEventData e)
     {
-        Vector2 screenPos = e.position;
-        return Camera.main.ScreenToWorldPoint(screenPos);
+        return Camera.main.ScreenToWorldPoint(e.position);
     }
 
     void OnDisable()

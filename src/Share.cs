@@ -97,8 +97,7 @@ public class Share : MonoBehaviour
             {
                 AndroidJavaObject image = Texture2DToAndroidBitmap(texture2D);
                 // insertImage returns the content URL of the new item, or null when storing fails.
-                string url = mediaClass.CallStatic<string>("insertImage", contentResolver, image, title, description);
-                return url;
+                return mediaClass.CallStatic<string>("insertImage", contentResolver, image, title, description);
             }
         }
     }

@@ -48,8 +48,6 @@ public class VTextValue : MonoBehaviour {
 
 	public static VTextValue FindText(string nameText) {
 		// This also finds inactive objects; the result is null when no name matches.
-		VTextValue[] vl = Resources.FindObjectsOfTypeAll <VTextValue>();
-		VTextValue v = vl.FirstOrDefault (x => x.nameText == nameText);
-		return v;
+		return Resources.FindObjectsOfTypeAll <VTextValue>().FirstOrDefault (x => x.nameText == nameText);
 	}
 }
