@@ -1,5 +1,5 @@
-// Jobs of the game's components and helpers, each on just the objects it needs (the switch,
-// log and sound jobs on the start's scene).
+// Tests of the game's components and helpers, each on just the objects it needs (the switch,
+// log and sound tests on the start's scene).
 using System.Collections.Generic;
 using System.Linq;
 using UniRx;

@@ -1,4 +1,4 @@
-// Jobs of the main and choose screens, through the scene the start builds.
+// Tests of the main and choose screens, through the scene the start builds.
 using System;
 using System.IO;
 using System.Linq;

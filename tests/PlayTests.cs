@@ -1,4 +1,4 @@
-// Jobs of the play screen, through the scene the start builds.
+// Tests of the play screen, through the scene the start builds.
 using System.Linq;
 using UnityEngine;
 using Xunit;
