@@ -232,6 +232,7 @@ public static class SceneBuilder
 			var creature = Creature(name, prefabs.transform);
 			var item = creature.GetComponent<VItem>();
 			item.isUseScreenControl = true;
+			item.isFixed = level == 0; // a box opens on press and is neither dragged nor dropped
 			var evolution = creature.AddComponent<ItemEvolution>();
 			evolution.item = item;
 			evolution.level.Value = level;

@@ -43,14 +43,21 @@ public class PlayTests : GameTest
 	{
 		Start();
 		Data(0).itemsData[0].count = 1;
+		Data(0).itemsData[1].count = 2;
 		Play(0);
 		var box = Creatures(0).Single();
+		var (pressed, other) = (Creatures(1)[0], Creatures(1)[1]);
+		pressed.transform.position = box.transform.position + Vector3.left * 3;
+		other.transform.position = box.transform.position + Vector3.right * .5f;
+		Touch("press", pressed);
+		Touch("release", pressed);
+		// A box is fixed: released on a creature, it merges nothing, not even the last one pressed.
 		Touch("press", box);
-		Touch("release", box);
+		Touch("release", other);
 		Assert.True(VSound.IsPlaying("level"));
 		Run(0.6f);
 		Assert.False(box.gameObject.activeSelf);
-		Assert.Single(Creatures(1));
+		Assert.Equal(3, Creatures(1).Length);
 		Assert.Contains(VPool.poolList.First(p => p.name == "explosion").items, e => e.isActive.Value);
 	}
 
